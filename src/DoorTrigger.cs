@@ -28,7 +28,7 @@ public class DoorTrigger : MonoBehaviour
         yield return new WaitForSeconds(1f);
         // Regenerate first and re-enable movement afterwards, so the player cannot move on the old
         // floor while the new one is built.
-        GameObject.FindWithTag("LevelGen").GetComponent<MyTileGen>().RegenerateFloor();
+        GameObject.FindWithTag("LevelGen").GetComponent<LevelGenStepSys>().RegenerateFloor();
         plr.GetComponent<PlayerGridSystem>().enabled = true;
         yield return new WaitForSeconds(0.1f);
         ShadowClear.Ins.Inni();

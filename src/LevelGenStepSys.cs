@@ -93,6 +93,17 @@ public class LevelGenStepSys : MonoBehaviour
         Temp.Add(token);
     }
 
+    /// <summary>
+    /// Clears the floor and sets up the walk again, so the next floor is built step by step like the
+    /// first.
+    /// </summary>
+    public void RegenerateFloor()
+    {
+        tm.ClearAllTiles();
+        mode = Mode.Main;
+        Start();
+    }
+
     private void FixedUpdate() {
         if (CurrDelay > 0) { //딜레이 양수일 때 딜레이 1씩 감소시키고
             CurrDelay--;

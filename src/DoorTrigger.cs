@@ -17,9 +17,9 @@ public class DoorTrigger : MonoBehaviour
             if (loadScene != 0) { //받아온 씬인덱스 0이 아니면 로드할 씬 존재한다 판정
                 SceneManager.LoadScene(loadScene);
             }
-                // The coroutine starts even when loadScene is nonzero, so floor regeneration is
-                // also scheduled on that path.
+            else {
                 StartCoroutine(NewFloor());
+            }
             plr = other.gameObject;
             plr.GetComponent<PlayerGridSystem>().enabled = false;
         }

@@ -242,7 +242,7 @@ public class LevelGenStepSys : MonoBehaviour
             Temp.TokenUpdate(Temp.Find("LP"), lp);
 
             DataSys.VarToken nextGoal = new DataSys.VarToken("int", UnityEngine.Random.Range(SubRange_Min, SubRange_Max + 1), "SubGoal", false, 0, 0, DataSys.Token.TokenType.Item, "NON");
-            Temp.Add(nextGoal);
+            Temp.TokenUpdate(Temp.Find("SubGoal"), nextGoal);
             Debug.Log((int)subCount.Value);
             return;
         }

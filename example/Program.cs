@@ -172,16 +172,19 @@ public static class Program
         hit.clip = new AudioClip("Hit");
         GameObject indicator = Prefab("HitIndicator");
         Make("HitText", "Untagged", indicator.transform).AddComponent<TMP_Text>();
-        Set(enemy.AddComponent<EnemyHP>(), "enemyArt", art, "hp", 30, "hitColor", new Color(1, 0, 0),
+        Set(enemy.AddComponent<EnemyHP>(), "enemyArt", art, "hp", 60, "hitColor", new Color(1, 0, 0),
             "hpBar", Make("HpBar", "Untagged", enemy.transform).AddComponent<Slider>(),
             "hpText", Make("HpText", "Untagged", enemy.transform).AddComponent<TMP_Text>(),
             "hitSound", hit, "deadSound", new AudioClip("Dead"), "hitPar", Prefab("HitParticles").AddComponent<ParticleSystem>(), "hitInd", indicator);
-        Set(enemy.AddComponent<EnemySequence>(), "enemyArt", art.transform, "bulletPatterns", new List<GameObject> { Pattern("Fan", -1, 0, 1), Pattern("Pair", -0.5f, 0.5f) },
+        Set(enemy.AddComponent<EnemySequence>(), "enemyArt", art.transform, "bulletPatterns", new List<GameObject> { Pattern("Fan", 2, -1, 0, 1), Pattern("Pair", 0, -0.5f, 0.5f) },
             "attackAnim", Make("Attack", "Untagged", enemy.transform).AddComponent<PlayableDirector>());
         return enemy;
     }
 
-    private static GameObject Pattern(string name, params float[] xs)
+    /// <summary>
+    /// Bullets side by side; with lockTime 0 they fire the way they spawn, without turning.
+    /// </summary>
+    private static GameObject Pattern(string name, float lockTime, params float[] xs)
     {
         GameObject pattern = Prefab(name);
         pattern.AddComponent<CamFollow>().offset = Vector3.zero;
@@ -192,7 +195,7 @@ public static class Program
             Collider(bullet, 0.2f);
             AudioSource shot = bullet.AddComponent<AudioSource>();
             shot.clip = new AudioClip("Shot");
-            Set(bullet.AddComponent<AmmoSystem>(), "shootSound", shot,
+            Set(bullet.AddComponent<AmmoSystem>(), "lockTime", lockTime, "shootSound", shot,
                 "warningPar", Make("Warning", "Untagged", bullet.transform).AddComponent<ParticleSystem>(),
                 "chargingPar", Make("Charging", "Untagged", bullet.transform).AddComponent<ParticleSystem>());
         }

@@ -214,7 +214,7 @@ namespace UnityEngine
             }
         }
 
-        public Transform parent { get => m_Parent; set => SetParent(value); }
+        public Transform parent => m_Parent;
 
         /// <summary>Keeps the world position.</summary>
         public void SetParent(Transform p)

@@ -27,7 +27,8 @@ public class CombatChecker : MonoBehaviour
     void Update()
     {
         timeStay -= Time.deltaTime;
-        if (timeStay <= 0)
+        // A used ultimate orb stays until Ultimate destroys it.
+        if (timeStay <= 0 && !used)
         {
             Destroy(this.gameObject);
         }
@@ -64,7 +65,8 @@ public class CombatChecker : MonoBehaviour
     {
         if (col.gameObject.tag == "Player")
         {
-            if (isUlt != null && !used)
+            if (used) return;
+            if (isUlt != null)
             {
                 used = true;
                 Instantiate(isUlt, isUlt.transform.position, Quaternion.identity);

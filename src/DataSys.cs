@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -193,7 +194,7 @@ public static class DataSys
       Content = new ArrayEditor<Token>().SetUp(array);
       // Capacity follows the given array's length.
       SizeLimit = Content._Array.Length;
-      Count = 0;
+      Count = Array.FindAll(array, item => item != null).Length;
     }
     #endregion
 
@@ -289,7 +290,7 @@ public static class DataSys
       // An empty container answers false without scanning.
       return (Count == 0) ? false : Content.Loop((Item) =>
       {
-        if (Item.Value == token)
+        if (Item.Value != null && Item.Value == token)
         {
           Item.Value = null;
           Count--;
@@ -302,7 +303,7 @@ public static class DataSys
     {
       return (Count == 0) ? false : Content.Loop((Item) =>
       {
-        if (Item.Index == index)
+        if (Item.Index == index && Item.Value != null)
         {
           Item.Value = null;
           Count--;
@@ -648,8 +649,8 @@ public static class DataSys
               switch (match.Groups[1].Value)
               {
                 case "int": return ("Value", "int", int.Parse(match.Groups[2].Value));
-                case "float": return ("Value", "float", float.Parse(match.Groups[2].Value));
-                case "double": return ("Value", "double", double.Parse(match.Groups[2].Value));
+                case "float": return ("Value", "float", float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture));
+                case "double": return ("Value", "double", double.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture));
                 case "bool":
                   if (match.Groups[2].Value == "true" || match.Groups[2].Value == "True" || match.Groups[2].Value == "TRUE" || match.Groups[2].Value == "t" || match.Groups[2].Value == "T" || match.Groups[2].Value == "1")
                   { return ("Value", "bool", true); }

@@ -80,11 +80,11 @@ public class EnemyHP : MonoBehaviour
         if (hp <= 0) {      //체력 0이면 제거
 
 
-            hitSound.clip = deadSound;
-            hitSound.Play();
+            // Played from its own object, so destroying this one doesn't cut the clip short.
+            AudioSource.PlayClipAtPoint(deadSound, transform.position);
             world.GetComponent<PlayableDirector>().Play();
-            // The sound comes from this object's AudioSource, so destroying it in the same frame
-            // can cut the clip short.
+            // A later hit's GetHit dies with this object before it can restore the time scale.
+            Time.timeScale = 1f;
             Destroy(gameObject);
         }
     }
@@ -99,6 +99,7 @@ public class EnemyHP : MonoBehaviour
             // Clamped so the bar and text never show negative health.
             hp = 0;
             gameObject.GetComponent<EnemySequence>().enabled = false;
+            gameObject.GetComponent<EnemySequence>().StopAllCoroutines();
         }
     }
 }

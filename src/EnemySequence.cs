@@ -5,7 +5,7 @@ using UnityEngine.Playables;
 
 /// <summary>
 /// Faces the player every frame and fires each bullet pattern in list order, one every
-/// timeBetweenPatterns seconds, forever.
+/// timeBetweenPatterns seconds, until EnemyHP stops it at zero hp.
 /// </summary>
 public class EnemySequence : MonoBehaviour
 {
@@ -72,7 +72,8 @@ public class EnemySequence : MonoBehaviour
                 art.SetParent(combatScene);
                 art.GetComponent<CamFollow>().player = this.gameObject.transform;
 
-                StartCoroutine(Delay(art));
+                // Run on the pattern itself, so its cleanup outlives this enemy.
+                art.GetComponent<CamFollow>().StartCoroutine(Delay(art));
             }
 
             // Wraps the index, e.g. with 3 patterns it goes 0,1,2,0.

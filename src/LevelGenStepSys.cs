@@ -132,6 +132,10 @@ public class LevelGenStepSys : MonoBehaviour
             if ((string)chk.Value == "f") { //끝 타일이 아직 없으면 배치
                 tm.SetTile((Vector3Int)lp.Value, EndTile);
             }
+            if (SubFq == 0) { //서브 경로가 없으면 완료
+                mode = Mode.Done;
+                return;
+            }
             chk.Value = "f";
             Temp.TokenUpdate(Temp.Find("chk"), chk);
             i.Value = 0;

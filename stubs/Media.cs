@@ -23,6 +23,9 @@ namespace UnityEngine
         public AudioClip clip;
 
         public void Play() => Console.WriteLine($"{name} plays {(clip ? clip.name : "a sound")}");
+
+        /// <summary>Plays from a one-shot object of its own, which outlives the caller.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => Console.WriteLine($"One shot audio plays {clip.name}");
     }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }

@@ -248,6 +248,8 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopAllCoroutines() => coroutines.Clear();
+
         internal void Resume(Coroutine c)
         {
             try

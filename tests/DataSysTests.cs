@@ -50,6 +50,12 @@ public class DataSysTests
         b.TokenUpdate("x2", x3);
         Assert.Same(x3, b.Find(x3));
         Assert.Null(b.Find("x2"));
+
+        // Held tokens count from the start, and an empty slot is not removed.
+        var held = new DataSys.Busket(new DataSys.Token[] { x, null });
+        Assert.False(held.Remove(1));
+        Assert.False(held.Remove((DataSys.Token)null));
+        Assert.True(held.Remove(x));
     }
 
     [Fact]

@@ -135,6 +135,13 @@ public class GameTests
         Assert.Single(tiles, t => t == gen.EndTile);
         Assert.Equal(gen.SubFq, tiles.Count(t => t == gen.ItemTile));
         Assert.DoesNotContain(gen.TempTile, tiles);
+
+        // With no branches the floor is done when the main path is.
+        Load(1);
+        gen = Tagged<LevelGenStepSys>("LevelGen");
+        gen.SubFq = 0;
+        Run(1);
+        Assert.Equal(LevelGenStepSys.Mode.Done, gen.mode);
     }
 
     [Fact]
@@ -322,6 +329,13 @@ public class GameTests
         orb = NextOrb();
         Assert.Equal("UltOrb(Clone)", orb.name);
         int before = Hits().Length;
+        // Touched a moment before it would expire, then left and touched again while it strikes.
+        Vector3 aside = orb.transform.position + new Vector3(1.2f, 0);
+        Player.position = aside;
+        while (Get<float>(orb, "timeStay") > 0.2f) Engine.Frame(0.02f);
+        Hold(orb.transform.position, 8);
+        Run(0.05f);
+        Hold(aside + new Vector3(1, 0), 10);
         Chase(orb);
         Run(1);
         Assert.False(orb);
@@ -346,16 +360,31 @@ public class GameTests
         while (enemy.GetComponent<EnemySequence>().enabled) Chase(NextOrb());
         Assert.Equal("0/60", HpText);
         Run(0.45f);
-        CamFollow[] following = null;
+        CamFollow[] patterns = null;
         for (int i = 0; i < 10 && enemy; i++)
         {
-            following = UnityEngine.Object.FindObjectsOfType<CamFollow>().Where(f => f.player == enemy.transform && f.enabled).ToArray();
+            patterns = UnityEngine.Object.FindObjectsOfType<CamFollow>().Where(f => f.player == enemy.transform).ToArray();
             Engine.Frame(0.02f);
         }
         Assert.False(enemy);
         Assert.Equal(PlayState.Playing, Tagged<PlayableDirector>("World").state);
         Engine.Frame(0.02f);
-        Assert.All(following, f => Assert.False(f));
+        Assert.All(patterns.Where(f => f.enabled), f => Assert.False(f));
+        // Those that had stopped following are still cleared after their time.
+        Assert.Contains(patterns, f => f && !f.enabled);
+        Run(3);
+        Assert.All(patterns, f => Assert.False(f));
+
+        // A hit that lands just before the enemy is removed gives the game its pace back.
+        enemy = StartBattle();
+        Engine.Frame(0.02f);
+        enemy.GetComponent<EnemyHP>().GetDamage(60);
+        Run(0.49f);
+        Engine.Frame(0.015f);
+        enemy.GetComponent<EnemyHP>().GetDamage(1);
+        Run(0.01f);
+        Assert.False(enemy);
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class DoorTrigger : MonoBehaviour
         GameObject.FindWithTag("LevelGen").GetComponent<LevelGenStepSys>().RegenerateFloor();
         plr.GetComponent<PlayerGridSystem>().enabled = true;
         yield return new WaitForSeconds(0.1f);
-        ShadowClear.Ins.Inni();
+        ShadowClear.Ins.Init();
         // The door removes itself only after the shadows are reset, so it fires once per floor.
         Destroy(gameObject);
     }

@@ -42,12 +42,12 @@ public class EnemySequence : MonoBehaviour
     /// Each spawned pattern follows this enemy for 3 s, then stays in place for 3 s, then is
     /// destroyed.
     /// </summary>
-    IEnumerator Delay(Transform bulle) {
+    IEnumerator Delay(Transform bullet) {
         yield return new WaitForSeconds(3f);
 
-        bulle.gameObject.GetComponent<CamFollow>().enabled = false;
+        bullet.gameObject.GetComponent<CamFollow>().enabled = false;
         yield return new WaitForSeconds(3f);
-        Destroy(bulle.gameObject);
+        Destroy(bullet.gameObject);
     }
     private IEnumerator AttackSequenceLoop()
     {

@@ -24,7 +24,7 @@ public class ShadowClear : MonoBehaviour
     void Start()
     {
         player = GameObject.FindWithTag("Player").transform;
-        Inni();
+        Init();
     }
 
     void Update()
@@ -45,7 +45,7 @@ public class ShadowClear : MonoBehaviour
     /// <summary>
     /// Lays the shadow again over the whole square, as for a new floor.
     /// </summary>
-    public void Inni()
+    public void Init()
     {
         for (int x = -size; x <= size; x++)
         {

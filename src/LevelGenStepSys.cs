@@ -202,7 +202,7 @@ public class LevelGenStepSys : MonoBehaviour
                         Temp.TokenUpdate(Temp.Find("CurrItv"), currItv);
                     }
 
-                    Debug.Log((int)i.Value);
+                    Debug.Log(i.Value);
                     lp.Value = pos; //라스트 포지션 갱신
                     Temp.TokenUpdate(Temp.Find("LP"), lp);
                     break;
@@ -247,7 +247,7 @@ public class LevelGenStepSys : MonoBehaviour
 
             DataSys.VarToken nextGoal = new DataSys.VarToken("int", UnityEngine.Random.Range(SubRange_Min, SubRange_Max + 1), "SubGoal", false, 0, 0, DataSys.Token.TokenType.Item, "NON");
             Temp.TokenUpdate(Temp.Find("SubGoal"), nextGoal);
-            Debug.Log((int)subCount.Value);
+            Debug.Log(subCount.Value);
             return;
         }
 
